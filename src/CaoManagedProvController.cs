@@ -52,7 +52,7 @@ namespace CaoProv.LanroNor.NextageOpen
             "System.Memory",
             "System.Numerics.Vectors",
             "System.Runtime.CompilerServices.Unsafe",
-            "System.Text.Encoding.Web",
+            "System.Text.Encodings.Web",
             "System.Text.Json",
             "System.Threading.Channels",
             "System.Threading.Tasks.Extensions",
@@ -93,9 +93,10 @@ namespace CaoProv.LanroNor.NextageOpen
                 }
                 catch
                 {
-                    // Failures are swallowed here: the caller still receives an instance that is
-                    // not subscribed, and State stays null.
+                    // A partly set up subscription is released and the failure is passed on, so
+                    // the caller does not record the topic as subscribed.
                     this.Unsubscrive();
+                    throw;
                 }
             }
 
