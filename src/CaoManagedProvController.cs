@@ -95,7 +95,7 @@ namespace CaoProv.LanroNor.NextageOpen
                 {
                     // A partly set up subscription is released and the failure is passed on, so
                     // the caller does not record the topic as subscribed.
-                    this.Unsubscrive();
+                    this.Unsubscribe();
                     throw;
                 }
             }
@@ -115,7 +115,7 @@ namespace CaoProv.LanroNor.NextageOpen
             /// Any error from the socket is ignored so that disposing never throws; the socket
             /// reference is cleared, which makes repeated calls do nothing.
             /// </summary>
-            private void Unsubscrive()
+            private void Unsubscribe()
             {
                 if (this._socket != null)
                 {
@@ -134,7 +134,7 @@ namespace CaoProv.LanroNor.NextageOpen
 
             public void Dispose()
             {
-                this.Unsubscrive();
+                this.Unsubscribe();
                 GC.SuppressFinalize(this);
             }
 
