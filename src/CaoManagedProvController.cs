@@ -402,8 +402,8 @@ namespace CaoProv.LanroNor.NextageOpen
             this._rosJoyAxes = e.State.axes;
             this._rosJoyButtons = e.State.buttons;
 
-            var d = new object[] { e.State.axes, e.State.buttons };
-            var message = new CaoManagedProvMessage((int)MSGID_JOY_UPDATED, d, DateTime.Now, null, e.Topic);
+            var message = new CaoManagedProvMessage(MSGID_JOY_UPDATED, new object[] { e.State.axes, e.State.buttons },
+                                                    DateTime.Now, null, e.Topic);
             try
             {
                 this.FireOnMessage(message);
@@ -571,8 +571,7 @@ namespace CaoProv.LanroNor.NextageOpen
         {
             get
             {
-                var v = this.GetJointState();
-                return v?.name;
+                return this.GetJointState()?.name;
             }     
         }
 
@@ -580,8 +579,7 @@ namespace CaoProv.LanroNor.NextageOpen
         {
             get
             {
-                var v = this.GetJointState();
-                return v?.position;
+                return this.GetJointState()?.position;
             }
             
         }
@@ -590,8 +588,7 @@ namespace CaoProv.LanroNor.NextageOpen
         {
             get
             {
-                var v = this.GetJointState();
-                return v?.velocity;
+                return this.GetJointState()?.velocity;
             }
         }
 
@@ -599,22 +596,19 @@ namespace CaoProv.LanroNor.NextageOpen
         {
             get
             {
-                var v = this.GetJointState();
-                return v?.effort;
+                return this.GetJointState()?.effort;
             }
             
         }
 
         public CompressedImage GetLeftImage()
         {
-            var v = this._imageStateManager.GetState(LEFT_IMAGE_TOPIC);
-            return v;
+            return this._imageStateManager.GetState(LEFT_IMAGE_TOPIC);
         }
 
         public CompressedImage GetRightImage()
         {
-            var v = this._imageStateManager.GetState(RIGHT_IMAGE_TOPIC);
-            return v;
+            return this._imageStateManager.GetState(RIGHT_IMAGE_TOPIC);
         }
 
         public bool EnabledLeftImage
