@@ -450,26 +450,26 @@ namespace CaoProv.LanroNor.NextageOpen
             // The ROS arrays can differ in length. Rows run to the longest one and pad missing
             // cells with null; for example 3 names and 2 efforts give 3 rows, with effort null in
             // the last row.
-            var n = new int[] {
+            var rowCount = new int[] {
                     e.State.name.Length,
                     e.State.position.Length,
                     e.State.velocity.Length,
                     e.State.effort.Length }.Max();
 
-            var l = new List<object>();
-            for (int i = 0; i < n; i++)
+            var rows = new List<object>();
+            for (int i = 0; i < rowCount; i++)
             {
-                var l2 = new List<object>
+                var row = new List<object>
                 {
                     (i < e.State.name.Length) ? e.State.name[i] : null,
                     (i < e.State.position.Length) ? e.State.position[i] : (object)null,
                     (i < e.State.velocity.Length) ? e.State.velocity[i] : (object)null,
                     (i < e.State.effort.Length) ? e.State.effort[i] : (object)null,
                 };
-                l.Add(l2.ToArray());
+                rows.Add(row.ToArray());
             }
 
-            var message = new CaoManagedProvMessage(MSGID_STATE_UPDATED, l.ToArray(), DateTime.Now, null, e.Topic);
+            var message = new CaoManagedProvMessage(MSGID_STATE_UPDATED, rows.ToArray(), DateTime.Now, null, e.Topic);
             try
             {
                 this.FireOnMessage(message);
@@ -684,15 +684,15 @@ namespace CaoProv.LanroNor.NextageOpen
         /// </summary>
         public override object get_VariableNames(string bstrOption)
         {
-            List<string> l = new List<string>();
+            List<string> variableNames = new List<string>();
 
             foreach (SystemVariableInfo svi in systemVariableMap.Keys)
             {
                 if (svi.ParentObject == ParentObjectType.Controller)
-                    l.Add(svi.Name);
+                    variableNames.Add(svi.Name);
             }
 
-            return l.ToArray();
+            return variableNames.ToArray();
         }
 
         protected override CaoManagedProvCommandBase CreateCommand( string name, string option )

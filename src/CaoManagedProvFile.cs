@@ -94,15 +94,15 @@ namespace CaoProv.LanroNor.NextageOpen
         /// </summary>
         public override object get_VariableNames(string bstrOption)
         {
-            System.Collections.Generic.List<string> l = new System.Collections.Generic.List<string>();
+            System.Collections.Generic.List<string> variableNames = new System.Collections.Generic.List<string>();
 
             foreach ( SystemVariableInfo svi in CaoManagedProvController.systemVariableMap.Keys )
             {
                 if ( svi.ParentObject == ParentObjectType.File )
-                    l.Add( svi.Name );
+                    variableNames.Add( svi.Name );
             }
 
-            return l.ToArray();
+            return variableNames.ToArray();
         }
 
         /// <summary>
